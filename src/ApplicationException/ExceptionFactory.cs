@@ -19,8 +19,9 @@ namespace HznXenIntegrationBroker.ApplicationException
         public override ServiceHostBase CreateServiceHost(string constructorString, Uri[] baseAddresses)
         {
             // The base factory builds the host and its endpoints first; the loop below can only
-            // decorate endpoints that already exist.
-            ServiceHostBase host = base.CreateServiceHost(constructorString, baseAddresses);
+            // decorate endpoints that already exist. The Type overload is used because Mono does
+            // not implement the string one.
+            ServiceHostBase host = CreateServiceHost(Type.GetType(constructorString, true), baseAddresses);
             foreach (ServiceEndpoint ep in host.Description.Endpoints)
             {
                 // Added to every endpoint so any fault on any endpoint is turned into the JSON

@@ -1,6 +1,5 @@
 using System.Web;
 using System.Runtime.Serialization;
-using HznXenIntegrationBroker.PSSdk.Impl.Values;
 
 namespace HznXenIntegrationBroker.Common
 {

@@ -137,6 +137,9 @@ namespace HznXenIntegrationBroker.Common
         public static readonly String WHITE_LIST_HOSTS_KEY = "WhiteListHosts";
         public static readonly String ENABLE_HTTP_BASIC_AUTH = "EnableHTTPBasicAuthentication";
         public static readonly String WILD_CARD_FOR_ALLOW_ALL_HOSTS = "*";
+        public static readonly String CTX_STA_URL_SUFFIX_KEY = "CtxSTAURLSuffix";
+        public static readonly String USE_SESSION_RELIABILITY_KEY = "UseSessionReliability";
+        public static readonly String COMMAND_LIBRARY_SECTION = "CommandLibrary";
 
         //XEN APP 6 and 7.x
 

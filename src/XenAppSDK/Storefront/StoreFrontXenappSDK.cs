@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using HznXenIntegrationBroker.Common;
-using HznXenIntegrationBroker.Common.Config;
 using HznXenIntegrationBroker.PSSdk.Impl.Commands;
 using System.Configuration;
 using System.Web.Configuration;
@@ -16,7 +15,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Storefront
     public class StoreFrontXenappSDK
     {
 
-        private static readonly string WEB_CONFIG_LOCATION = "~";
+        private static readonly string WEB_CONFIG_LOCATION = System.Web.Hosting.HostingEnvironment.ApplicationVirtualPath;
 
         public string GenerateICAFileSF(LaunchContext launchContext)
         {
@@ -75,7 +74,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Storefront
         }
 
         /// <summary>
-        /// Reads web.config at the application root each call. Only a value equal to the TRUE
+        /// Reads the site's web.config (at the application's virtual path) each call. Only a value equal to the TRUE
         /// constant, ignoring case, enables basic auth; a missing key or any other value gives
         /// false.
         /// </summary>

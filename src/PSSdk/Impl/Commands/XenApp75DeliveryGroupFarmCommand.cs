@@ -5,7 +5,6 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
     using System.Linq;
     using System.Management.Automation;
     using System.Management.Automation.Runspaces;
-    using HznXenIntegrationBroker.Framework;
     using HznXenIntegrationBroker.Common;
 
     /// <summary>

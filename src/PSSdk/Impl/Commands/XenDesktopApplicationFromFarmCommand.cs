@@ -3,7 +3,6 @@ using System.Management.Automation.Runspaces;
 using System.Management.Automation;
 using System.Collections.Generic;
 using HznXenIntegrationBroker.Common;
-using HznXenIntegrationBroker.Common.Config;
 using HznXenIntegrationBroker.XenAppSDK;
 using HznXenIntegrationBroker.ApplicationException;
 
