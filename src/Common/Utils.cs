@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Web.Configuration;
+using System.Configuration;
 using HznXenIntegrationBroker.ApplicationException;
 using HznXenIntegrationBroker.PSSdk.Impl;
 
@@ -21,7 +21,7 @@ namespace HznXenIntegrationBroker.Common
         /// </summary>
         public static bool isHostNameWhiteListed(string hostName)
         {
-            string whiteListHosts = WebConfigurationManager.AppSettings[Const.WHITE_LIST_HOSTS_KEY] ?? string.Empty;
+            string whiteListHosts = ConfigurationManager.AppSettings[Const.WHITE_LIST_HOSTS_KEY] ?? string.Empty;
             return whiteListHosts.Split(Const.COMMA_SEPARATOR)
                 .Select(host => host.Trim())
                 .Any(host => host == Const.WILD_CARD_FOR_ALLOW_ALL_HOSTS ||
@@ -41,7 +41,7 @@ namespace HznXenIntegrationBroker.Common
         /// </summary>
         public static Dictionary<string, string> GetConfigurationElements()
         {
-            NameValueCollection commands = (NameValueCollection)WebConfigurationManager.GetSection(Const.COMMAND_LIBRARY_SECTION);
+            NameValueCollection commands = (NameValueCollection)ConfigurationManager.GetSection(Const.COMMAND_LIBRARY_SECTION);
             if (commands == null)
             {
                 throw new InvalidConfigurationException("The " + Const.COMMAND_LIBRARY_SECTION + " section is missing");
@@ -83,7 +83,7 @@ namespace HznXenIntegrationBroker.Common
 
         public static string GetCtxSTAURLSuffix()
         {
-            return WebConfigurationManager.AppSettings[Const.CTX_STA_URL_SUFFIX_KEY] ?? string.Empty;
+            return ConfigurationManager.AppSettings[Const.CTX_STA_URL_SUFFIX_KEY] ?? string.Empty;
         }
 
         public static bool IsUseSessionReliability()
@@ -122,7 +122,7 @@ namespace HznXenIntegrationBroker.Common
 
         private static bool IsSettingTrue(string key)
         {
-            return Const.TRUE.Equals(WebConfigurationManager.AppSettings[key], StringComparison.OrdinalIgnoreCase);
+            return Const.TRUE.Equals(ConfigurationManager.AppSettings[key], StringComparison.OrdinalIgnoreCase);
         }
     }
 }

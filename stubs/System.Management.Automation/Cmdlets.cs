@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using StandIn;
 using Map = System.Collections.Generic.Dictionary<string, object>;
@@ -23,7 +22,7 @@ namespace System.Management.Automation
 
     internal static class Cmdlets
     {
-        private const string Quotes = "\"\u201C\u201D\u201E";
+        private const string Quote = "[\"\u201C\u201D\u201E]";
 
         /// <summary>Each snap-in with the prefix of its cmdlets.</summary>
         internal static readonly Dictionary<string, string> SnapIns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -56,87 +55,44 @@ namespace System.Management.Automation
             return "The Windows PowerShell snap-in '" + name + "' is not installed on this computer.";
         }
 
-        /// <summary>Splits a script into statements at ; and line ends outside quotes, and each into tokens.</summary>
+        /// <summary>A statement end, or a token: bare text, "quoted" text and `-escaped characters.</summary>
+        private static readonly Regex Token = new Regex("(;|\n)|(?:`.|" + Quote + "(?:`.|(?!" + Quote + ")[^`])*" + Quote + "|(?!" + Quote + ")[^\\s;`])+",
+            RegexOptions.Singleline);
+
+        /// <summary>Splits a script into statements; in each, -Name then a value is a parameter and -Name then -X or nothing a switch.</summary>
         internal static List<PipelineCommand> Parse(string script)
         {
-            List<PipelineCommand> statements = new List<PipelineCommand>();
-            List<KeyValuePair<string, bool>> tokens = new List<KeyValuePair<string, bool>>();
-            StringBuilder token = new StringBuilder();
-            bool inToken = false, quoted = false, inQuotes = false;
-            void EndToken()
-            {
-                if (inToken)
-                {
-                    tokens.Add(new KeyValuePair<string, bool>(token.ToString(), quoted));
-                }
-                token.Clear();
-                inToken = quoted = false;
-            }
-            void EndStatement()
-            {
-                EndToken();
-                if (tokens.Count > 0)
-                {
-                    statements.Add(ToCommand(tokens));
-                }
-                tokens.Clear();
-            }
-            for (int i = 0; i < script.Length; i++)
-            {
-                char c = script[i];
-                if (c == '`' && i + 1 < script.Length)
-                {
-                    token.Append(script[++i]);
-                    inToken = true;
-                }
-                else if (Quotes.IndexOf(c) >= 0)
-                {
-                    inQuotes = !inQuotes;
-                    inToken = quoted = true;
-                }
-                else if (inQuotes)
-                {
-                    token.Append(c);
-                }
-                else if (c == ';' || c == '\n')
-                {
-                    EndStatement();
-                }
-                else if (Char.IsWhiteSpace(c))
-                {
-                    EndToken();
-                }
-                else
-                {
-                    token.Append(c);
-                    inToken = true;
-                }
-            }
-            if (inQuotes)
+            if (Token.Replace(script, "").Trim().Length > 0)
             {
                 throw new ArgumentException("The string is missing the terminator: \".");
             }
-            EndStatement();
-            return statements;
-        }
-
-        /// <summary>-Name then a value is a parameter; -Name then another -X or nothing is a switch.</summary>
-        private static PipelineCommand ToCommand(List<KeyValuePair<string, bool>> tokens)
-        {
-            Func<int, bool> isName = i => !tokens[i].Value && tokens[i].Key.Length > 1 && tokens[i].Key[0] == '-';
-            PipelineCommand command = new PipelineCommand { Name = tokens[0].Key };
-            for (int i = 1; i < tokens.Count; i++)
+            List<PipelineCommand> statements = new List<PipelineCommand>();
+            List<Match> tokens = Token.Matches(script).Cast<Match>().ToList();
+            Func<int, bool> isName = i => tokens[i].Value.Length > 1 && tokens[i].Value[0] == '-';
+            Func<int, string> text = i => Regex.Replace(tokens[i].Value, "`(.)|" + Quote, match => match.Groups[1].Value, RegexOptions.Singleline);
+            PipelineCommand command = null;
+            for (int i = 0; i < tokens.Count; i++)
             {
-                if (!isName(i))
+                if (tokens[i].Groups[1].Success)
                 {
-                    command.Parameters.Add(new KeyValuePair<string, object>(null, tokens[i].Key));
-                    continue;
+                    command = null;
                 }
-                string name = tokens[i].Key.Substring(1);
-                object value = i + 1 < tokens.Count && !isName(i + 1) ? tokens[++i].Key : (object)true;
-                command.Parameters.Add(new KeyValuePair<string, object>(name, value));
+                else if (command == null)
+                {
+                    statements.Add(command = new PipelineCommand { Name = text(i) });
+                }
+                else if (!isName(i))
+                {
+                    command.Parameters.Add(new KeyValuePair<string, object>(null, text(i)));
+                }
+                else
+                {
+                    string name = tokens[i].Value.Substring(1);
+                    bool hasValue = i + 1 < tokens.Count && !tokens[i + 1].Groups[1].Success && !isName(i + 1);
+                    command.Parameters.Add(new KeyValuePair<string, object>(name, hasValue ? text(++i) : (object)true));
+                }
             }
-            return command;
+            return statements;
         }
 
         /// <summary>Runs one cmdlet; snapIns is null when every cmdlet is available.</summary>
