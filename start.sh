@@ -31,7 +31,7 @@ cp "$ROOT"/src/bin/Release/net48/*.dll "$ROOT/src/bin/Release/net48/farm.json" "
 
 bash "$ROOT/stubs/storefront/start-storefront.sh"
 
-MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
+cd "$SITE" && MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
     > "$SITE/fastcgi.log" 2>&1 &
 cat > "$SITE/nginx.conf" <<CONF
 worker_processes 1;

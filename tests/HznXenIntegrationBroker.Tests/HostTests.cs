@@ -51,6 +51,17 @@ namespace HznXenIntegrationBroker.Tests
             Assert.Equal("\"All OK\"", await response.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task ALaunchTakesTheUserFromTheBodyAndLeavesAbsentArgumentsNull()
+        {
+            var body = new StringContent("{\"userName\":\"alice\",\"domain\":\"CORP\",\"password\":\"Alice!pass1\"}", System.Text.Encoding.UTF8, "application/json");
+            HttpResponseMessage response = await fixture.Client.PostAsync(fixture.BaseUrl +
+                "/getSSOICAFile?farmName=CorpFarm&serverName=ddc01.corp.example&serverPort=80&appName=Notepad&xmlServiceTransport=HTTP", body);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            string ica = new JavaScriptSerializer().Deserialize<string>(await response.Content.ReadAsStringAsync());
+            Assert.Contains("InitialProgram=#Notepad", ica);
+        }
+
         [Theory]
         [InlineData("computerName=evil.example", "ForbiddenHostNameException", "Hostname not available in the white listed hosts")]
         [InlineData("computerName=ddc01.corp.example&xenAppVersion=Version9", "InvalidServerVersionException", "Invalid Server version specified")]

@@ -15,8 +15,6 @@ namespace HznXenIntegrationBroker.XenAppSDK.Storefront
     public class StoreFrontXenappSDK
     {
 
-        private static readonly string WEB_CONFIG_LOCATION = System.Web.Hosting.HostingEnvironment.ApplicationVirtualPath;
-
         public string GenerateICAFileSF(LaunchContext launchContext)
         {
 
@@ -74,25 +72,24 @@ namespace HznXenIntegrationBroker.XenAppSDK.Storefront
         }
 
         /// <summary>
-        /// Reads the site's web.config (at the application's virtual path) each call. Only a value equal to the TRUE
+        /// Reads the appSettings of the site's web.config. Only a value equal to the TRUE
         /// constant, ignoring case, enables basic auth; a missing key or any other value gives
         /// false.
         /// </summary>
         private static bool LoadEnableHTTPBasicAuthentication()
         {
-            Configuration rootConfig = WebConfigurationManager.OpenWebConfiguration(WEB_CONFIG_LOCATION);
+            System.Collections.Specialized.NameValueCollection appSettings = WebConfigurationManager.AppSettings;
             string enableHttpBasicAuth = string.Empty;
 
-            if (rootConfig.AppSettings.Settings.Count > 0)
+            if (appSettings.Count > 0)
             {
-                foreach (KeyValueConfigurationElement appConfigElement in rootConfig.AppSettings.Settings)
+                foreach (string appSettingKey in appSettings.AllKeys)
                 {
 
-                    // Key matching is case-sensitive; with duplicate keys, any matching entry set
-                    // to true is enough.
-                    if (appConfigElement.Key.Equals(Const.ENABLE_HTTP_BASIC_AUTH))
+                    // Key matching is case-sensitive.
+                    if (appSettingKey.Equals(Const.ENABLE_HTTP_BASIC_AUTH))
                     {
-                        enableHttpBasicAuth = appConfigElement.Value;
+                        enableHttpBasicAuth = appSettings[appSettingKey];
                         if (Const.TRUE.Equals(enableHttpBasicAuth, StringComparison.CurrentCultureIgnoreCase))
                         {
                             return true;
