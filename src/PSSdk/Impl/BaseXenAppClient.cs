@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Management.Automation.Runspaces;
 using HznXenIntegrationBroker.Common;
@@ -14,25 +15,25 @@ namespace HznXenIntegrationBroker.PSSdk.Impl
 
         public List<Dictionary<string, string>> RunCommand(string commandName, Dictionary<string, string> commandArgs, XenAppConnectionParams xenAppConnectionParams)
         {
-            ICommand command = commandLoader.GetXenAppcommand(commandName, xenAppConnectionParams.xenAppVersion);
-            RunspacePool runspacePool = GetRunspacePool(xenAppConnectionParams);
-            try
-            {
-                return command.Execute(runspacePool, xenAppConnectionParams, commandArgs);
-            }
-            finally
-            {
-                DisposeRunspacePool();
-            }
+            return RunCommand(commandName, xenAppConnectionParams, (command, runspacePool) => command.Execute(runspacePool, xenAppConnectionParams, commandArgs));
         }
 
         public List<Dictionary<string, string>> RunCommand(string commandName, Dictionary<string, object> commandArgs, XenAppConnectionParams xenAppConnectionParams)
+        {
+            return RunCommand(commandName, xenAppConnectionParams, (command, runspacePool) => command.Execute(runspacePool, xenAppConnectionParams, commandArgs));
+        }
+
+        /// <summary>
+        /// The command is looked up first, so an unknown key fails before any pool is opened.
+        /// </summary>
+        private List<Dictionary<string, string>> RunCommand(string commandName, XenAppConnectionParams xenAppConnectionParams,
+            Func<ICommand, RunspacePool, List<Dictionary<string, string>>> execute)
         {
             ICommand command = commandLoader.GetXenAppcommand(commandName, xenAppConnectionParams.xenAppVersion);
             RunspacePool runspacePool = GetRunspacePool(xenAppConnectionParams);
             try
             {
-                return command.Execute(runspacePool, xenAppConnectionParams, commandArgs);
+                return execute(command, runspacePool);
             }
             finally
             {
