@@ -15,10 +15,10 @@ using HznXenIntegrationBroker.XenAppSDK.Storefront;
 namespace HznXenIntegrationBroker.API
 {
     /// <summary>
-    /// IncludeExceptionDetailInFaults sends exception details back to callers in the fault, so
-    /// messages thrown below reach the client.
+    /// Exception details stay out of the faults; ServiceErrorHandler sends callers the message and
+    /// type of what is thrown below.
     /// </summary>
-    [ServiceBehavior(IncludeExceptionDetailInFaults = true)]
+    [ServiceBehavior(IncludeExceptionDetailInFaults = false)]
     [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode = System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
     public class RestServiceImpl : IRestService
     {

@@ -13,8 +13,5 @@ namespace HznXenIntegrationBroker.ApplicationException
 
         [DataMember]
         public string ExceptionType;
-
-        [DataMember]
-        public string StackTrace;
     }
 }

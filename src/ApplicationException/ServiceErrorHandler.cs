@@ -30,13 +30,11 @@ namespace HznXenIntegrationBroker.ApplicationException
       {
           // We can provide the fault to return to our caller 
           log.Error(error);
-          // Message, type name and stack trace are all copied into the reply, so whatever an
-          // exception carries is sent to the caller.
+          // Message and type name are copied into the reply; the stack trace stays in the log.
           ExceptionMessage resultError = new ExceptionMessage();
 
           resultError.Message = error.Message;
           resultError.ExceptionType = error.GetType().ToString();
-          resultError.StackTrace = error.StackTrace;
 
           // The body is serialized with the JSON serializer for the reply's own type, so a field
           // added to ExceptionMessage must be serializable too.

@@ -56,6 +56,9 @@ namespace HznXenIntegrationBroker.Common
     /// This class defines SDK specific launch context
     /// All the SDK specific detail must be specified here
     /// </summary>
+    [DataContract]
+    [KnownType(typeof(StorefrontAPILaunchContext))]
+    [KnownType(typeof(WISDKLaunchContext))]
     public abstract class AbstractSDKLaunchContext
     {
        

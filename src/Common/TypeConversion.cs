@@ -16,7 +16,7 @@ namespace HznXenIntegrationBroker.Common
         /// that is a principal (it has a UPN) becomes "UPN:User", or "Name:Group" when its UPN is
         /// empty, the form in which the entitlement commands split and sort it.
         /// </summary>
-        public static string ConvertToString(PSProperty property)
+        public static string ConvertToString(PSPropertyInfo property)
         {
             return ConvertToString(property.Value);
         }

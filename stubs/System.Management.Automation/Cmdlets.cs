@@ -95,7 +95,7 @@ namespace System.Management.Automation
             return statements;
         }
 
-        /// <summary>Runs one cmdlet; snapIns is null when every cmdlet is available.</summary>
+        /// <summary>Runs one cmdlet; snapIns is null when every cmdlet is available (a remote pool).</summary>
         internal static void Run(PipelineCommand command, HashSet<string> snapIns, Collection<PSObject> output, Collection<ErrorRecord> errors)
         {
             if (String.Equals(command.Name, "Add-PSSnapin", StringComparison.OrdinalIgnoreCase))
@@ -154,7 +154,7 @@ namespace System.Management.Automation
             }
             foreach (Map row in page)
             {
-                output.Add((PSObject)ToOutput(row));
+                output.Add((PSObject)ToOutput(row, snapIns == null));
             }
         }
 
@@ -242,16 +242,17 @@ namespace System.Management.Automation
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>JSON objects become PSObjects and arrays object[]; other values keep their type.</summary>
-        private static object ToOutput(object value)
+        /// <summary>JSON objects become PSObjects (with note properties when remote) and arrays object[]; other values keep their type.</summary>
+        private static object ToOutput(object value, bool remote)
         {
             Map map = value as Map;
             if (map != null)
             {
-                return new PSObject(map.Select(property => new PSProperty(property.Key, ToOutput(property.Value))));
+                return new PSObject(map.Select(property => remote ? (PSPropertyInfo)new PSNoteProperty(property.Key, ToOutput(property.Value, remote))
+                    : new PSProperty(property.Key, ToOutput(property.Value, remote))));
             }
             object[] items = value as object[];
-            return items == null ? value : items.Select(ToOutput).ToArray();
+            return items == null ? value : items.Select(item => ToOutput(item, remote)).ToArray();
         }
     }
 }

@@ -120,6 +120,15 @@ namespace System.Management.Automation
         }
     }
 
+    /// <summary>What a remote pool's objects carry: deserialized, each property is a note.</summary>
+    public sealed class PSNoteProperty : PSPropertyInfo
+    {
+        internal PSNoteProperty(string name, object value)
+            : base(name, value)
+        {
+        }
+    }
+
     public sealed class PSCredential
     {
         public PSCredential(string userName, SecureString password)

@@ -114,7 +114,7 @@ namespace HznXenIntegrationBroker.Tests
         public void GetXenDesktopListsTheDesktopsOfEachGroup()
         {
             string json = service.GetXenDesktop(Controller, "Version7x", null, null);
-            Assert.Equal(new object[] { "Office Desktop", "Engineering Desktop", "Training Desktop" }, Column(json, "PublishedName"));
+            Assert.Equal(new object[] { "Office Desktop", "Desktop", "Training Desktop" }, Column(json, "PublishedName"));
             Assert.Equal("bob@corp.example:User", Rows(json)[1]["IncludedUsers"]);
         }
 

@@ -73,6 +73,7 @@ namespace HznXenIntegrationBroker.Tests
             var error = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(await response.Content.ReadAsStringAsync());
             Assert.Equal("HznXenIntegrationBroker.ApplicationException." + exceptionType, error["ExceptionType"]);
             Assert.Equal(message, error["Message"]);
+            Assert.False(error.ContainsKey("StackTrace"));
         }
     }
 }

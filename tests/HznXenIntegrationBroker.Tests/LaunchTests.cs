@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using HznXenIntegrationBroker.API;
 using HznXenIntegrationBroker.ApplicationException;
 using HznXenIntegrationBroker.Common;
@@ -15,7 +17,7 @@ namespace HznXenIntegrationBroker.Tests
     {
         private const string Farm = "CorpFarm";
         private const string XmlServer = "ddc01.corp.example";
-        private const string EngineeringDesktop = "Citrix.MPS.Desktop.CorpFarm.Engineering Desktop";
+        private const string EngineeringDesktop = "Citrix.MPS.Desktop.CorpFarm.Desktop";
         private static readonly List<string> StaServers = new List<string> { "https://sta1.corp.example", "https://sta2.corp.example" };
         private readonly RestServiceImpl service = new RestServiceImpl();
 
@@ -70,6 +72,17 @@ namespace HznXenIntegrationBroker.Tests
         }
 
         [Fact]
+        public void ALaunchContextWithItsSdkPartSerializes()
+        {
+            var context = new LaunchContext { appName = "Notepad", sdkLaunchContext = new WISDKLaunchContext { farmName = Farm, staServerURLs = StaServers } };
+            var serializer = new DataContractSerializer(typeof(LaunchContext));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, context);
+            stream.Position = 0;
+            Assert.Equal(Farm, ((WISDKLaunchContext)((LaunchContext)serializer.ReadObject(stream)).sdkLaunchContext).farmName);
+        }
+
+        [Fact]
         public void BadLaunchArgumentsAreRefusedBeforeTheFarmIsAsked()
         {
             Assert.Throws<InvalidXMLServiceTransportException>(() => service.getSSOICAFile(Alice, Farm, XmlServer, "80", "Notepad", "FTP", null, null, null, null));
@@ -86,7 +99,7 @@ namespace HznXenIntegrationBroker.Tests
         [Fact]
         public void FarmRefusalsBecomeTheBrokersExceptions()
         {
-            Assert.Equal(Const.INVALID_CREDENTIALS_EXCEPTION_MESSAGE, Assert.Throws<LaunchException>(() =>
+            Assert.Equal(Const.INVALID_CREDENTIALS_EXCEPTION_MESSAGE, Assert.Throws<InvalidCredentialsException>(() =>
                 service.getSSOICAFile(User("alice", "wrong"), Farm, XmlServer, "80", "Notepad", "HTTP", null, null, null, null)).Message);
             Assert.Throws<NoSuchResourceException>(() => service.getSSOICAFile(Alice, Farm, XmlServer, "80", "Solitaire", "HTTP", null, null, null, null));
             Assert.Throws<ResourceUnavailableException>(() => service.getSSOICAFile(Alice, Farm, XmlServer, "80", "Legacy Reports", "HTTP", null, null, null, null));

@@ -127,9 +127,10 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
         private ICAFile GenerateICAFileCommon(LaunchContext launchContext,Configuration configuration)
         {
             AppLaunchInfo launchInfo = null;
+            UserContext webpnUserContext = null;
             try
             {
-                UserContext webpnUserContext = CreateUserContext(launchContext.userPrincipal, launchContext.appName, configuration);
+                webpnUserContext = CreateUserContext(launchContext.userPrincipal, launchContext.appName, configuration);
 
                 // Names are only rewritten to browser names for application-style names or static
                 // desktops. Other names go to launchApp unchanged.
@@ -144,11 +145,6 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
 
                 ICAFile iCAFile = webpnUserContext.convertToICAFile(launchInfo, null, null);
                 log.Verbose("ICA file created successfully");
-
-                // The context is only closed on success. Any exception skips this call and leaves
-                // the context and its adaptor open.
-                closeUserContext(webpnUserContext);
-                log.Verbose("User context closed successfully");
 
                 return iCAFile;
             }
@@ -187,10 +183,23 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
                 log.Error("XenFarm server is not reachable for application : " + launchContext.appName, exp);
                 throw new HznXenIntegrationBroker.ApplicationException.InvalidXenFarmServerException();
             }
+            catch (InvalidCredentialsException)
+            {
+                throw;
+            }
             catch (System.Exception exp)
             {
                 log.Error("Citrix application Launch has failed ", exp);
                 throw new HznXenIntegrationBroker.ApplicationException.LaunchException(exp.Message);
+            }
+            finally
+            {
+                // The context and its adaptor are closed whether the launch succeeds or fails.
+                if (webpnUserContext != null)
+                {
+                    closeUserContext(webpnUserContext);
+                    log.Verbose("User context closed successfully");
+                }
             }
         }
 
@@ -208,21 +217,26 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
             String desktopDisplayName = appName.Substring(appName.LastIndexOf('.') + 1);
             log.Info("Static Desktop Name = " + desktopDisplayName);
 
-            ResourceInfoSet resourceInfoSet =  webpnUserContext.findAllVisibleResources();
-            // The first resource whose display name matches exactly (case-sensitive) wins. Later
-            // duplicates are ignored.
-            foreach (ResourceInfo resourcInfo in resourceInfoSet.getResources())
+            try
             {
-                if (desktopDisplayName.Equals(resourcInfo.getDisplayName()))
+                ResourceInfoSet resourceInfoSet =  webpnUserContext.findAllVisibleResources();
+                // The first resource whose display name matches exactly (case-sensitive) wins. Later
+                // duplicates are ignored.
+                foreach (ResourceInfo resourcInfo in resourceInfoSet.getResources())
                 {
-                    desktopName = resourcInfo.getId();
-                    break;
+                    if (desktopDisplayName.Equals(resourcInfo.getDisplayName()))
+                    {
+                        desktopName = resourcInfo.getId();
+                        break;
+                    }
                 }
             }
-
-            // This is skipped if findAllVisibleResources throws, so the context stays open.
-            closeUserContext(webpnUserContext);
-            log.Verbose("User context closed successfully");
+            finally
+            {
+                // The context is closed even if findAllVisibleResources throws.
+                closeUserContext(webpnUserContext);
+                log.Verbose("User context closed successfully");
+            }
 
             return desktopName;
         }
@@ -242,9 +256,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
                 Dictionary<string, string> row = new Dictionary<string, string>();
                 foreach (PSPropertyInfo propertyInfo in invokeDynamicResult.Properties)
                 {
-                    // The cast assumes every property is a PSProperty. Other PSPropertyInfo kinds
-                    // throw InvalidCastException.
-                    PSProperty prop = (PSProperty)propertyInfo;
+                    PSPropertyInfo prop = propertyInfo;
                     String name = prop.Name.ToString();
                     String value = null;
                     if (prop.Value != null)
@@ -309,6 +321,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
 
             if (!accessTokenValidity.getValidationResult().isSuccess())
             {
+                closeUserContext(webpnUserContext);
                 throw new InvalidCredentialsException();
             }
             log.Verbose("Credential verfied successfully");
@@ -354,9 +367,9 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
             }
             else
             {
-                // Replace swaps every occurrence of the short name, not only the last part. For
-                // example, "A.B" with short name "B" becomes "A.X", but "B.B" becomes "X.X".
-                browserContent = launchContext.appName.Replace(tempName, browserContent);
+                // Only the part after the last separator is swapped: "A.B" becomes "A.X", and
+                // "B.B" becomes "B.X".
+                browserContent = launchContext.appName.Substring(0, launchContext.appName.LastIndexOf(Const.DOT_SEPARATOR) + 1) + browserContent;
             }
 
             return browserContent;

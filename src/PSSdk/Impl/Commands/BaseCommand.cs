@@ -36,7 +36,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
             foreach (PSObject psObject in powerShell.Invoke())
             {
                 Dictionary<string, string> dictonaryOutput = new Dictionary<string, string>();
-                foreach (PSProperty psProperty in psObject.Properties)
+                foreach (PSPropertyInfo psProperty in psObject.Properties)
                 {
                     string key = psProperty.Name.ToString();
                     string value = null;

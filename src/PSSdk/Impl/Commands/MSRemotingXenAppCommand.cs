@@ -137,24 +137,28 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         /// </summary>
         public List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> parameters)
         {
-            PowerShell powerShell = getPowerShell(runspacePool);
+            using (PowerShell powerShell = getPowerShell(runspacePool))
+            {
 
-            LoadCommand(powerShell, xenAppConnectionParams, parameters);
-            log.Verbose("Sucessfully loaded command with parameters");
+                LoadCommand(powerShell, xenAppConnectionParams, parameters);
+                log.Verbose("Sucessfully loaded command with parameters");
 
-            log.Verbose("Executing command");
-            return InvokeCommand(powerShell);
+                log.Verbose("Executing command");
+                return InvokeCommand(powerShell);
+            }
         }
 
         public List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, object> parameters)
         {
-            PowerShell powerShell = getPowerShell(runspacePool);
+            using (PowerShell powerShell = getPowerShell(runspacePool))
+            {
 
-            LoadCommand(powerShell, xenAppConnectionParams, parameters);
-            log.Verbose("Sucessfully loaded command with parameters");
+                LoadCommand(powerShell, xenAppConnectionParams, parameters);
+                log.Verbose("Sucessfully loaded command with parameters");
 
-            log.Verbose("Executing command");
-            return InvokeCommand(powerShell);
+                log.Verbose("Executing command");
+                return InvokeCommand(powerShell);
+            }
         }
 
         private PowerShell getPowerShell(RunspacePool runspacePool)

@@ -131,11 +131,13 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         /// <returns></returns>
         public virtual List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> parameters)
         {
-            PowerShell powerShell = createPowerShellObject(runspacePool);
-            log.Verbose("Loading command with parameters");
-            LoadCommand(powerShell, xenAppConnectionParams, parameters);
-            log.Verbose("Sucessfully loaded command with parameters");
-            return executeCommand(xenAppConnectionParams, powerShell);
+            using (PowerShell powerShell = createPowerShellObject(runspacePool))
+            {
+                log.Verbose("Loading command with parameters");
+                LoadCommand(powerShell, xenAppConnectionParams, parameters);
+                log.Verbose("Sucessfully loaded command with parameters");
+                return executeCommand(xenAppConnectionParams, powerShell);
+            }
         }
 
         /// <summary>
@@ -146,11 +148,13 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         /// <returns></returns>
         public List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, object> parameters)
         {
-            PowerShell powerShell = createPowerShellObject(runspacePool);
-            log.Verbose("Loading command with parameters");
-            LoadCommand(powerShell, xenAppConnectionParams, parameters);
-            log.Verbose("Sucessfully loaded command with parameters");
-            return executeCommand(xenAppConnectionParams, powerShell);
+            using (PowerShell powerShell = createPowerShellObject(runspacePool))
+            {
+                log.Verbose("Loading command with parameters");
+                LoadCommand(powerShell, xenAppConnectionParams, parameters);
+                log.Verbose("Sucessfully loaded command with parameters");
+                return executeCommand(xenAppConnectionParams, powerShell);
+            }
         }
 
         private List<Dictionary<string, string>> executeCommand(XenAppConnectionParams xenAppConnectionParams, PowerShell powerShell)

@@ -151,65 +151,67 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     log.Verbose("Creating power shell to execute command");
 
                     // Create power shell object
-                    PowerShell powerShell = CreatePowerShell(runspacePool);
-
-                    log.Verbose("Sucessfully created powershell object");
-                    log.Verbose("Loading command with parameters");
-                    log.Verbose("Retrieving application icon information");
-
-
-                    // Get the application
-                    List<Dictionary<String, String>> appParamters = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
-
-                    List<Dictionary<String, String>> AppEntitlements = new List<Dictionary<String, String>>();
-
-                    foreach (Dictionary<String, String> appParamter in appParamters)
+                    using (PowerShell powerShell = CreatePowerShell(runspacePool))
                     {
 
-                        // The indexer throws if the application row lacks this key, so every
-                        // returned application must carry it.
-                        String UserFilterEnabled = appParamter[Const.USER_FILTER_ENABLED];
+                        log.Verbose("Sucessfully created powershell object");
+                        log.Verbose("Loading command with parameters");
+                        log.Verbose("Retrieving application icon information");
 
-                        // Only a filter value of TRUE, in any case, uses the application's own
-                        // user list; any other value falls through to groups.
-                        if (UserFilterEnabled.Equals("TRUE", StringComparison.CurrentCultureIgnoreCase))
+
+                        // Get the application
+                        List<Dictionary<String, String>> appParamters = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
+
+                        List<Dictionary<String, String>> AppEntitlements = new List<Dictionary<String, String>>();
+
+                        foreach (Dictionary<String, String> appParamter in appParamters)
                         {
-                            // If User Filter has been enabled then add the users specified
-                            AppEntitlements.AddRange(retrieveIncludedUsers(appParamter));
-                        }
-                        else
-                        {
-                            
-                            String associatedApplicationGroupUid = null;
 
-                            // The key may be absent, so it is checked before reading; absent and
-                            // empty are handled alike.
-                            if (appParamter.ContainsKey(Const.ASSOCIATED_APPLICATION_GROUP_UID))
+                            // The indexer throws if the application row lacks this key, so every
+                            // returned application must carry it.
+                            String UserFilterEnabled = appParamter[Const.USER_FILTER_ENABLED];
+
+                            // Only a filter value of TRUE, in any case, uses the application's own
+                            // user list; any other value falls through to groups.
+                            if (UserFilterEnabled.Equals("TRUE", StringComparison.CurrentCultureIgnoreCase))
                             {
-                                associatedApplicationGroupUid = appParamter[Const.ASSOCIATED_APPLICATION_GROUP_UID];
-                            }
-
-                            List<Dictionary<String, String>> appGroupEntitlements = new List<Dictionary<string, string>>();
-
-                            // With application groups the application's own delivery group is not
-                            // consulted directly; otherwise the delivery group decides who may use
-                            // it.
-                            if (!String.IsNullOrEmpty(associatedApplicationGroupUid))
-                            {
-                                appGroupEntitlements = GetEntitlementsForApplicationGroup(xenAppConnectionParams, commandParameters, powerShell, associatedApplicationGroupUid, appParamter);
+                                // If User Filter has been enabled then add the users specified
+                                AppEntitlements.AddRange(retrieveIncludedUsers(appParamter));
                             }
                             else
                             {
-                                appGroupEntitlements = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams,
-                                    commandParameters, powerShell, appParamter);
-                            }
+                            
+                                String associatedApplicationGroupUid = null;
 
-                            AppEntitlements.AddRange(appGroupEntitlements);
+                                // The key may be absent, so it is checked before reading; absent and
+                                // empty are handled alike.
+                                if (appParamter.ContainsKey(Const.ASSOCIATED_APPLICATION_GROUP_UID))
+                                {
+                                    associatedApplicationGroupUid = appParamter[Const.ASSOCIATED_APPLICATION_GROUP_UID];
+                                }
+
+                                List<Dictionary<String, String>> appGroupEntitlements = new List<Dictionary<string, string>>();
+
+                                // With application groups the application's own delivery group is not
+                                // consulted directly; otherwise the delivery group decides who may use
+                                // it.
+                                if (!String.IsNullOrEmpty(associatedApplicationGroupUid))
+                                {
+                                    appGroupEntitlements = GetEntitlementsForApplicationGroup(xenAppConnectionParams, commandParameters, powerShell, associatedApplicationGroupUid, appParamter);
+                                }
+                                else
+                                {
+                                    appGroupEntitlements = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams,
+                                        commandParameters, powerShell, appParamter);
+                                }
+
+                                AppEntitlements.AddRange(appGroupEntitlements);
                                     
-                        }
+                            }
                         
-            }
-                    return AppEntitlements;
+                }
+                        return AppEntitlements;
+                    }
         }
 
         private List<Dictionary<string, string>> GetEntitlementsFromDeliveryGroup(XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> commandParameters, PowerShell powerShell, Dictionary<string, string> appParamters)

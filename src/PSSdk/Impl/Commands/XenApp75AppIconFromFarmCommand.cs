@@ -74,36 +74,38 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     log.Verbose("Creating power shell to execute command");
 
                     // Create power shell object
-                    PowerShell powerShell = CreatePowerShell(runspacePool);
-
-                    log.Verbose("Sucessfully created powershell object");
-                    log.Verbose("Loading command with parameters");
-                    log.Verbose("Retrieving application information");
-
-                    // Get the application
-                    List<Dictionary<String, String>> appUserentitlements = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
-
-                    List<Dictionary<String, String>> appIcons = new List<Dictionary<String, String>>();
-
-                    // Icons are appended in application order, so the list lines up with the
-                    // applications only if every icon query returns exactly one row.
-                    foreach (var appUserentitlement in appUserentitlements)
+                    using (PowerShell powerShell = CreatePowerShell(runspacePool))
                     {
-                        // The indexer throws if an application row has no IconUid key.
-                        String appIconUid = appUserentitlement["IconUid"];
 
-                        // The caller's parameter dictionary is cleared and refilled on each pass,
-                        // so after Execute it holds only the last icon UID.
-                        commandParameters.Clear();
-                        commandParameters.Add("Uid", appIconUid);
+                        log.Verbose("Sucessfully created powershell object");
+                        log.Verbose("Loading command with parameters");
+                        log.Verbose("Retrieving application information");
 
-                        log.Verbose("Retrieving application icon information");
+                        // Get the application
+                        List<Dictionary<String, String>> appUserentitlements = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
 
-                        appIcons.AddRange(executePowerShellCommand(Const.XENDESKTOP_APP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                        List<Dictionary<String, String>> appIcons = new List<Dictionary<String, String>>();
+
+                        // Icons are appended in application order, so the list lines up with the
+                        // applications only if every icon query returns exactly one row.
+                        foreach (var appUserentitlement in appUserentitlements)
+                        {
+                            // The indexer throws if an application row has no IconUid key.
+                            String appIconUid = appUserentitlement["IconUid"];
+
+                            // The caller's parameter dictionary is cleared and refilled on each pass,
+                            // so after Execute it holds only the last icon UID.
+                            commandParameters.Clear();
+                            commandParameters.Add("Uid", appIconUid);
+
+                            log.Verbose("Retrieving application icon information");
+
+                            appIcons.AddRange(executePowerShellCommand(Const.XENDESKTOP_APP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                        }
+
+
+                        return appIcons;
                     }
-
-
-                    return appIcons;
         }
     }
 }

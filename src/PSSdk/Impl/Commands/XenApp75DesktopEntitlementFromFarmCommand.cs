@@ -42,55 +42,57 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         public override List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> commandParameters)
         {
             log.Verbose("Creating power shell to execute command");
-            PowerShell powerShell = CreatePowerShell(runspacePool);
-            log.Verbose("Sucessfully created powershell object");
-            log.Verbose("Loading command with parameters");
-
-            // Both UIDs are read before the dictionary is cleared, since it is then reused for
-            // each query.
-            string desktopUid = commandParameters[Const.UID];
-            string deliveryGroupUid = commandParameters[Const.DELIVERY_GROUP_UID];
-            commandParameters.Clear();
-            commandParameters.Add(Const.UID, deliveryGroupUid);
-
-            List<Dictionary<string, string>> desktopGroupDetailList = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
-            // If the group lookup returns nothing the desktop is treated as shared; with several
-            // rows the last one wins.
-            string desktopKind = Const.SHARED_DESKTOP;
-            foreach (Dictionary<string, string> temp in desktopGroupDetailList)
-                desktopKind = temp[Const.DESKTOP_KIND];
-
-            string command = Const.GET_XENDESKTOP_DESKTOP;
-            if (desktopKind.Equals(Const.STATIC_DELIVERY_GROUP, StringComparison.CurrentCultureIgnoreCase))
+            using (PowerShell powerShell = CreatePowerShell(runspacePool))
             {
-                command = Const.GET_XENDESKTOP_STATIC_DESKTOP;
-            }
+                log.Verbose("Sucessfully created powershell object");
+                log.Verbose("Loading command with parameters");
 
-            commandParameters.Clear();
-            commandParameters.Add(Const.UID, desktopUid);
-            List<Dictionary<string, string>> desktopRelatedDetail = executePowerShellCommand(command, commandParameters, powerShell, xenAppConnectionParams);
+                // Both UIDs are read before the dictionary is cleared, since it is then reused for
+                // each query.
+                string desktopUid = commandParameters[Const.UID];
+                string deliveryGroupUid = commandParameters[Const.DELIVERY_GROUP_UID];
+                commandParameters.Clear();
+                commandParameters.Add(Const.UID, deliveryGroupUid);
 
+                List<Dictionary<string, string>> desktopGroupDetailList = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
+                // If the group lookup returns nothing the desktop is treated as shared; with several
+                // rows the last one wins.
+                string desktopKind = Const.SHARED_DESKTOP;
+                foreach (Dictionary<string, string> temp in desktopGroupDetailList)
+                    desktopKind = temp[Const.DESKTOP_KIND];
 
-            List<Dictionary<string, string>> entitlementReturned = new List<Dictionary<string, string>>();
-            foreach (Dictionary<string, string> result in desktopRelatedDetail)
-            {
-                string includeUsersFilterEnabled = result[Const.INCLUDED_USER_FILTER_ENABLED];
-                // The flag arrives as text from the property conversion, so "True" and "TRUE" both
-                // match.
-                if (includeUsersFilterEnabled.Equals("TRUE", StringComparison.CurrentCultureIgnoreCase))
+                string command = Const.GET_XENDESKTOP_DESKTOP;
+                if (desktopKind.Equals(Const.STATIC_DELIVERY_GROUP, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    Dictionary<string, string> newEntitlementReturned = GetEntitlementsFromDesktop(result);
-                    entitlementReturned.Add(newEntitlementReturned);
+                    command = Const.GET_XENDESKTOP_STATIC_DESKTOP;
                 }
-                else
+
+                commandParameters.Clear();
+                commandParameters.Add(Const.UID, desktopUid);
+                List<Dictionary<string, string>> desktopRelatedDetail = executePowerShellCommand(command, commandParameters, powerShell, xenAppConnectionParams);
+
+
+                List<Dictionary<string, string>> entitlementReturned = new List<Dictionary<string, string>>();
+                foreach (Dictionary<string, string> result in desktopRelatedDetail)
                 {
-                    List<Dictionary<string, string>> newEntitlementReturned = new List<Dictionary<string, string>>();
-                    // The empty list created above is replaced at once by the group result.
-                    newEntitlementReturned = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams, commandParameters, powerShell, result);
-                    entitlementReturned.AddRange(newEntitlementReturned);
+                    string includeUsersFilterEnabled = result[Const.INCLUDED_USER_FILTER_ENABLED];
+                    // The flag arrives as text from the property conversion, so "True" and "TRUE" both
+                    // match.
+                    if (includeUsersFilterEnabled.Equals("TRUE", StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        Dictionary<string, string> newEntitlementReturned = GetEntitlementsFromDesktop(result);
+                        entitlementReturned.Add(newEntitlementReturned);
+                    }
+                    else
+                    {
+                        List<Dictionary<string, string>> newEntitlementReturned = new List<Dictionary<string, string>>();
+                        // The empty list created above is replaced at once by the group result.
+                        newEntitlementReturned = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams, commandParameters, powerShell, result);
+                        entitlementReturned.AddRange(newEntitlementReturned);
+                    }
                 }
+                return entitlementReturned;
             }
-            return entitlementReturned;
         }
 
         /// <summary>

@@ -106,18 +106,20 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         public override List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> commandParameters)
         {
             log.Verbose("Creating power shell to execute command");
-            PowerShell powerShell = CreatePowerShell(runspacePool);
-            log.Verbose("Sucessfully created powershell object");
-            log.Verbose("Loading command with parameters");
-            log.Verbose("Retrieving application icon information");
+            using (PowerShell powerShell = CreatePowerShell(runspacePool))
+            {
+                log.Verbose("Sucessfully created powershell object");
+                log.Verbose("Loading command with parameters");
+                log.Verbose("Retrieving application icon information");
 
-            // Step 1: Retrieve deliveryGroupList
-            List<Dictionary<string, string>> deliveryGroupList = executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUPS, commandParameters, powerShell, xenAppConnectionParams);
+                // Step 1: Retrieve deliveryGroupList
+                List<Dictionary<string, string>> deliveryGroupList = executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUPS, commandParameters, powerShell, xenAppConnectionParams);
 
-            // Step 2: Retrieve the desktop list
-            List<Dictionary<string, string>> listApplication = retrieveCitrixDesktopList(deliveryGroupList, commandParameters, xenAppConnectionParams, powerShell);
+                // Step 2: Retrieve the desktop list
+                List<Dictionary<string, string>> listApplication = retrieveCitrixDesktopList(deliveryGroupList, commandParameters, xenAppConnectionParams, powerShell);
 
-            return listApplication;
+                return listApplication;
+            }
         }
     }
 }

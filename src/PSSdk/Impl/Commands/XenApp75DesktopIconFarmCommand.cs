@@ -49,32 +49,34 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         public override List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> commandParameters)
         {
             log.Verbose("Creating power shell to execute command");
-            PowerShell powerShell = CreatePowerShell(runspacePool);
-            log.Verbose("Sucessfully created powershell object");
-
-            log.Verbose("Loading command with parameters");
-            log.Verbose("Retrieving application information");
-            // Each returned row must carry an "IconUid" key, or the indexer below throws
-            // KeyNotFoundException.
-            List<Dictionary<string, string>> applicationInfoList = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
-            
-            List<Dictionary<string, string>> fillteredApplicationInfo = new List<Dictionary<string, string>>();
-            foreach (Dictionary<string,string> singleApplicationInfo in applicationInfoList)
+            using (PowerShell powerShell = CreatePowerShell(runspacePool))
             {
-                String uid = singleApplicationInfo["IconUid"];
+                log.Verbose("Sucessfully created powershell object");
+
+                log.Verbose("Loading command with parameters");
+                log.Verbose("Retrieving application information");
+                // Each returned row must carry an "IconUid" key, or the indexer below throws
+                // KeyNotFoundException.
+                List<Dictionary<string, string>> applicationInfoList = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
+            
+                List<Dictionary<string, string>> fillteredApplicationInfo = new List<Dictionary<string, string>>();
+                foreach (Dictionary<string,string> singleApplicationInfo in applicationInfoList)
+                {
+                    String uid = singleApplicationInfo["IconUid"];
                 
-                // The caller's dictionary is cleared and reused, so after this loop it holds only
-                // the last "Uid" and nothing the caller passed in.
-                commandParameters.Clear();
-                commandParameters.Add("Uid", uid);
+                    // The caller's dictionary is cleared and reused, so after this loop it holds only
+                    // the last "Uid" and nothing the caller passed in.
+                    commandParameters.Clear();
+                    commandParameters.Add("Uid", uid);
 
-                log.Verbose("Retrieving application icon information");
-                // One icon query per group on the same PowerShell object; an empty group list
-                // gives an empty result with no icon queries.
-                fillteredApplicationInfo.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
-            }            
+                    log.Verbose("Retrieving application icon information");
+                    // One icon query per group on the same PowerShell object; an empty group list
+                    // gives an empty result with no icon queries.
+                    fillteredApplicationInfo.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                }            
 
-            return fillteredApplicationInfo;
+                return fillteredApplicationInfo;
+            }
         }
     }
 }

@@ -71,31 +71,33 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         {
             log.Verbose("Creating power shell to execute command");
 
-            PowerShell powerShell = CreatePowerShell(runspacePool);
-            log.Verbose("Sucessfully created powershell object");
-
-            log.Verbose("Loading command with parameters");
-
-            log.Verbose("Retrieving application information");
-            // Uses the caller's parameters for the group query; the loop then clears and rewrites
-            // that same dictionary.
-            List<Dictionary<String, String>> finalResult = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
-
-            List<Dictionary<String, String>> resultList = new List<Dictionary<String, String>>();
-         
-            foreach (Dictionary<String, String> finalResultObject in finalResult)
+            using (PowerShell powerShell = CreatePowerShell(runspacePool))
             {
-                // Every group row must have an IconUid entry or the indexer throws and no icons
-                // are returned at all.
-                string delergroupIconUid = finalResultObject[Const.ICON_UID];
-                commandParameters.Clear();
-                // The icon query is keyed by the icon's Uid, not the group's; groups sharing one
-                // icon yield duplicate icon rows.
-                commandParameters.Add("Uid", delergroupIconUid);
-                log.Verbose("Retrieving application icon information");
-                resultList.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                log.Verbose("Sucessfully created powershell object");
+
+                log.Verbose("Loading command with parameters");
+
+                log.Verbose("Retrieving application information");
+                // Uses the caller's parameters for the group query; the loop then clears and rewrites
+                // that same dictionary.
+                List<Dictionary<String, String>> finalResult = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
+
+                List<Dictionary<String, String>> resultList = new List<Dictionary<String, String>>();
+         
+                foreach (Dictionary<String, String> finalResultObject in finalResult)
+                {
+                    // Every group row must have an IconUid entry or the indexer throws and no icons
+                    // are returned at all.
+                    string delergroupIconUid = finalResultObject[Const.ICON_UID];
+                    commandParameters.Clear();
+                    // The icon query is keyed by the icon's Uid, not the group's; groups sharing one
+                    // icon yield duplicate icon rows.
+                    commandParameters.Add("Uid", delergroupIconUid);
+                    log.Verbose("Retrieving application icon information");
+                    resultList.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                }
+                return resultList;
             }
-            return resultList;
         }
     }
 }

@@ -112,19 +112,21 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         }
         public override List<Dictionary<string, string>> Execute(RunspacePool runspacePool, XenAppConnectionParams xenAppConnectionParams, Dictionary<string, string> commandParameters)
         {
-            PowerShell powerShell = CreatePowerShell(runspacePool);
+            using (PowerShell powerShell = CreatePowerShell(runspacePool))
+            {
 
-            string numOfApps = NumberOfApplications(powerShell, xenAppConnectionParams);
+                string numOfApps = NumberOfApplications(powerShell, xenAppConnectionParams);
             
-            // The caller's parameters are cleared, so only the record limit reaches the listing
-            // command.
-            commandParameters.Clear();
-            commandParameters.Add(Const.MAX_RECORD_COUNT, numOfApps);
+                // The caller's parameters are cleared, so only the record limit reaches the listing
+                // command.
+                commandParameters.Clear();
+                commandParameters.Add(Const.MAX_RECORD_COUNT, numOfApps);
 
-            log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
-            List<Dictionary<string, string>> retrievedApplikicationName = executePowerShellCommand(Const.GET_ALL_XENDESKTOP_APPS, commandParameters, powerShell, xenAppConnectionParams);
+                log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
+                List<Dictionary<string, string>> retrievedApplikicationName = executePowerShellCommand(Const.GET_ALL_XENDESKTOP_APPS, commandParameters, powerShell, xenAppConnectionParams);
                         
-            return retrievedApplikicationName;
+                return retrievedApplikicationName;
+            }
         }
 
     }

@@ -60,7 +60,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.NonAdminClient
         {
             log.Verbose("Closing runspace pool");
             // Close runs before Dispose to end the remote sessions cleanly. Calling this when
-            // GetRunspacePool never ran dereferences a null pool.
+            // no pool was given or created dereferences a null pool.
             runspacePool.Close();
             log.Verbose("Successfully Closed runspace pool");
             runspacePool.Dispose();
@@ -70,6 +70,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.NonAdminClient
         public NonAdminXenAppClient(XenAppConnectionParams xenAppConnectionParams, ICommandLoader commandLoader, RunspacePool runspacePool)
         {
             this.commandLoader = commandLoader;
+            this.runspacePool = runspacePool;
         }
     }
 }
