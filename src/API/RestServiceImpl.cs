@@ -746,6 +746,7 @@ namespace HznXenIntegrationBroker.API
                 deliveryGroupObject.DeliveryType = deliveryGroup[Const.DELIVERY_TYPE].ToString();
                 deliveryGroupObject.DesktopKind = deliveryGroup[Const.DESKTOP_KIND].ToString();
                 deliveryGroupObject.InMaintenanceMode = deliveryGroup[Const.In_MAINTENANCE_MODE].ToString();
+                deliveryGroupObject.SecureIcaRequired = deliveryGroup[Const.SECURE_ICA_REQUIRED].ToString();
                 deliveryGroupObject.SessionSupport = deliveryGroup[Const.SESSION_SUPPORT].ToString();
                 deliveryGroupObject.Tags = deliveryGroup[Const.TAGS].ToString();
                 result.Add(deliveryGroupObject);

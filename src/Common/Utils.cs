@@ -109,11 +109,11 @@ namespace HznXenIntegrationBroker.Common
                 .WithComputerName(launchContext.computerName)
                 .WithXenAppServerVersion(XenAppServerVersion.Version7x)
                 .Build();
-            Dictionary<string, string> commandParameters = new Dictionary<string, string>();
+            Dictionary<string, object> commandParameters = new Dictionary<string, object>();
             commandParameters.Add(Const.DESKTOP_GROUP_UID, launchContext.deliveryGroupUid);
             commandParameters.Add(Const.DESKTOP_ASSOCIATED_USER_UPN, launchContext.associatedUserUPN);
             commandParameters.Add(Const.DESKTOP_ALLOCATION_TYPE, launchContext.allocationType);
-            commandParameters.Add(Const.IS_DESKTOP_ASSIGNED, launchContext.isAssigned.ToString());
+            commandParameters.Add(Const.IS_DESKTOP_ASSIGNED, launchContext.isAssigned);
             List<Dictionary<string, string>> desktops = XenAppClientFactory.GetXenAppClient(xenAppConnectionParams)
                 .RunCommand(Const.GET_XEN_STATIC_DESKTOP, commandParameters, xenAppConnectionParams);
             log.Info("Static desktops found for " + launchContext.associatedUserUPN + ": " + desktops.Count);

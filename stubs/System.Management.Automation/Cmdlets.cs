@@ -143,6 +143,10 @@ namespace System.Management.Automation
                         {
                             throw new ParameterBindingException("A parameter cannot be found that matches parameter name '" + argument.Key + "'.");
                         }
+                        if (argument.Value is string && rows.Any(row => Property(row, argument.Key) is bool))
+                        {
+                            throw new ParameterBindingException("The Boolean parameter '" + argument.Key + "' takes only Boolean values and numbers.");
+                        }
                         rows = rows.Where(row => Matches(Property(row, argument.Key), argument.Value)).ToList();
                         break;
                 }

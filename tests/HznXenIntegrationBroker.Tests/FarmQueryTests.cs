@@ -56,6 +56,8 @@ namespace HznXenIntegrationBroker.Tests
             Assert.Equal(new object[] { "Legacy Reports" },
                 Column(service.GetXenAppFromFarm(null, null, null, Controller, null, "3", "5"), "ApplicationName"));
             Assert.Equal(4, Rows(service.GetXenAppFromFarm(null, null, null, Controller, "Version7x", "", "2")).Count);
+            Assert.Equal(new object[] { "Calculator", "Paint" },
+                Column(service.GetXenAppFromFarm(null, null, null, Controller, "Legacy", "1", "2"), "ApplicationName"));
         }
 
         [Fact]
@@ -106,6 +108,7 @@ namespace HznXenIntegrationBroker.Tests
             string json = service.GetXenAppDeliveryGroup(null, null, null, Controller, "Version7x", null, null);
             Assert.Equal(new object[] { "Office", "Engineering VDI", "Training" }, Column(json, "Name"));
             Assert.Equal(new object[] { "Office Desktop", "", "Training Desktop" }, Column(json, "BrowserName"));
+            Assert.Equal(new object[] { "False", "True", "False" }, Column(json, "SecureIcaRequired"));
             Assert.Equal(new object[] { "Engineering VDI" },
                 Column(service.GetXenAppDeliveryGroup(null, null, null, Controller, "Version7x", "1", "1"), "Name"));
         }

@@ -144,6 +144,10 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Sucessfully loaded command with parameters");
 
                 log.Verbose("Executing command");
+                if ((xenAppConnectionParams.maxRecordCount != null) && (xenAppConnectionParams.skipRecord != null))
+                {
+                    return InvokeCommand(powerShell, xenAppConnectionParams.maxRecordCount, xenAppConnectionParams.skipRecord);
+                }
                 return InvokeCommand(powerShell);
             }
         }
@@ -157,6 +161,10 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Sucessfully loaded command with parameters");
 
                 log.Verbose("Executing command");
+                if ((xenAppConnectionParams.maxRecordCount != null) && (xenAppConnectionParams.skipRecord != null))
+                {
+                    return InvokeCommand(powerShell, xenAppConnectionParams.maxRecordCount, xenAppConnectionParams.skipRecord);
+                }
                 return InvokeCommand(powerShell);
             }
         }
