@@ -12,7 +12,7 @@ using Xunit;
 namespace HznXenIntegrationBroker.Tests
 {
     /// <summary>
-    /// Farm queries (jobs 2 to 12) through RestServiceImpl as the service creates it, against the
+    /// Farm queries through RestServiceImpl as the service creates it, against the
     /// stand-in farm (stubs/farm.json), with the Web.config command library.
     /// </summary>
     public class FarmQueryTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace HznXenIntegrationBroker.Tests
 {
     /// <summary>
-    /// Web Interface launches (jobs 13 to 16) through RestServiceImpl, against the stand-in SDK
+    /// Web Interface launches through RestServiceImpl, against the stand-in SDK
     /// over stubs/farm.json.
     /// </summary>
     public class LaunchTests

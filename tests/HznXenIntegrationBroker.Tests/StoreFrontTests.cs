@@ -41,7 +41,7 @@ namespace HznXenIntegrationBroker.Tests
     }
 
     /// <summary>
-    /// StoreFront launches (jobs 17 and 18) through RestServiceImpl, and the sign-in rules of
+    /// StoreFront launches through RestServiceImpl, and the sign-in rules of
     /// CitrixHelpers they rest on.
     /// </summary>
     public class StoreFrontTests : IClassFixture<StoreFrontFixture>
