@@ -760,22 +760,22 @@ namespace HznXenIntegrationBroker.API
         private List<CitrixDesktop> populateCitrixDesktopList(List<Dictionary<string, string>> desktopsList)
         {
             var result = new List<CitrixDesktop>();
-            foreach (var desktopg in desktopsList)
+            foreach (var desktop in desktopsList)
             {
                 CitrixDesktop citrixDesktop = new CitrixDesktop();
-                if (desktopg.ContainsKey(Const.BROWSER_NAME))
+                if (desktop.ContainsKey(Const.BROWSER_NAME))
                 {
-                    citrixDesktop.BrowserName = desktopg[Const.BROWSER_NAME].ToString();
+                    citrixDesktop.BrowserName = desktop[Const.BROWSER_NAME].ToString();
                 }
-                citrixDesktop.Description = desktopg[Const.DESCRIPTION].ToString();
-                citrixDesktop.DesktopGroupUid = desktopg[Const.DELIVERY_GROUP_UID].ToString();
-                citrixDesktop.Uid = desktopg[Const.UID].ToString();
-                citrixDesktop.IsEnabled = desktopg[Const.ENABLE].ToString();
-                citrixDesktop.IncludedUserFilterEnabled = desktopg[Const.INCLUDED_USER_FILTER_ENABLED].ToString();
-                citrixDesktop.IncludedUsers = desktopg[Const.INCLUDED_USERS].ToString();
-                citrixDesktop.Name = desktopg[Const.DELIVERYGROUP_NAME].ToString();
-                citrixDesktop.PublishedName = desktopg[Const.PUBLISHED_NAME].ToString();
-                citrixDesktop.UUID = desktopg[Const.APPLICATION_UUID].ToString();
+                citrixDesktop.Description = desktop[Const.DESCRIPTION].ToString();
+                citrixDesktop.DesktopGroupUid = desktop[Const.DELIVERY_GROUP_UID].ToString();
+                citrixDesktop.Uid = desktop[Const.UID].ToString();
+                citrixDesktop.IsEnabled = desktop[Const.ENABLE].ToString();
+                citrixDesktop.IncludedUserFilterEnabled = desktop[Const.INCLUDED_USER_FILTER_ENABLED].ToString();
+                citrixDesktop.IncludedUsers = desktop[Const.INCLUDED_USERS].ToString();
+                citrixDesktop.Name = desktop[Const.DELIVERYGROUP_NAME].ToString();
+                citrixDesktop.PublishedName = desktop[Const.PUBLISHED_NAME].ToString();
+                citrixDesktop.UUID = desktop[Const.APPLICATION_UUID].ToString();
                 result.Add(citrixDesktop);
             }
             return result;

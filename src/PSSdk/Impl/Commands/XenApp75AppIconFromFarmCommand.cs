@@ -82,16 +82,16 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                         log.Verbose("Retrieving application information");
 
                         // Get the application
-                        List<Dictionary<String, String>> appUserentitlements = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
+                        List<Dictionary<String, String>> applications = executePowerShellCommand(Const.GET_XENDESKTOP_APPLICATION, commandParameters, powerShell, xenAppConnectionParams);
 
                         List<Dictionary<String, String>> appIcons = new List<Dictionary<String, String>>();
 
                         // Icons are appended in application order, so the list lines up with the
                         // applications only if every icon query returns exactly one row.
-                        foreach (var appUserentitlement in appUserentitlements)
+                        foreach (var application in applications)
                         {
                             // The indexer throws if an application row has no IconUid key.
-                            String appIconUid = appUserentitlement["IconUid"];
+                            String appIconUid = application["IconUid"];
 
                             // The caller's parameter dictionary is cleared and refilled on each pass,
                             // so after Execute it holds only the last icon UID.

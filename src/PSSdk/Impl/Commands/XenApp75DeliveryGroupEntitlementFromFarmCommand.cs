@@ -82,25 +82,25 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Retrieving application icon information");
                 // The caller's commandParameters are used as given for the group query and are then
                 // cleared and reused inside the loop, so the caller sees them altered afterwards.
-                List<Dictionary<String, String>> finalResult = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
+                List<Dictionary<String, String>> deliveryGroups = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
 
-                List<Dictionary<String, String>> resultList = new List<Dictionary<String, String>>();
+                List<Dictionary<String, String>> users = new List<Dictionary<String, String>>();
           
                 // With no groups returned the loop does not run and an empty list is returned.
-                foreach (Dictionary<String, String> finalResultObject in finalResult)
+                foreach (Dictionary<String, String> deliveryGroup in deliveryGroups)
                 {
                     commandParameters.Clear();
                     // Every group row must carry a Uid value or the indexer throws; Clear must come
                     // first, since Add throws on a key that is already present.
-                    commandParameters.Add("desktopGroupUid", finalResultObject[Const.UID]);
+                    commandParameters.Add("desktopGroupUid", deliveryGroup[Const.UID]);
                     log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
-                    List<Dictionary<String, String>> finalResult2 =
+                    List<Dictionary<String, String>> groupUsers =
                         executePowerShellCommand(Const.XENDESKTOP_USERS, commandParameters, powerShell, xenAppConnectionParams);
                     // Rows from different groups are not tagged with their group here, so any link
                     // back to a group has to come from the rows the user command itself returns.
-                    resultList.AddRange(finalResult2);
+                    users.AddRange(groupUsers);
                 }
-                return resultList;
+                return users;
             }
         }
     }

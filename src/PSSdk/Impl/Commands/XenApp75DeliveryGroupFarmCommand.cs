@@ -83,71 +83,70 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Retrieving application icon information");
                 // The caller's commandParameters feed this first query only; they are cleared and
                 // rewritten for each non-static group below.
-                List<Dictionary<String, String>> result = executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUPS, commandParameters, powerShell, xenAppConnectionParams);
-                List<Dictionary<String, String>> result1 = result;
-                List<Dictionary<String, String>> finalresult = new List<Dictionary<string, string>>();
+                List<Dictionary<String, String>> deliveryGroups = executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUPS, commandParameters, powerShell, xenAppConnectionParams);
+                List<Dictionary<String, String>> desktopGroups = new List<Dictionary<string, string>>();
 
                 String deliveryType;
                 String desktopKind;
-                foreach (Dictionary<string, string> result2 in result1)
+                foreach (Dictionary<string, string> deliveryGroup in deliveryGroups)
                 {
                     // Every row must contain DeliveryType and, unless it is AppsOnly, DesktopKind; a
                     // missing key throws KeyNotFoundException. Comparison ignores case, so "appsonly"
                     // is skipped too.
-                    deliveryType = result2[Const.DELIVERY_TYPE];
+                    deliveryType = deliveryGroup[Const.DELIVERY_TYPE];
                     if (!deliveryType.Equals(Const.DELIVERYGROUPS_ONLY_APPLICATION, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        desktopKind = result2[Const.DESKTOP_KIND];
+                        desktopKind = deliveryGroup[Const.DESKTOP_KIND];
                         // Private (static) groups get an empty BrowserName without a further remote
                         // call; only other kinds query entitlements.
                         if (desktopKind.Equals(Const.STATIC_DELIVERY_GROUP, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            result2.Add("BrowserName", "");
+                            deliveryGroup.Add("BrowserName", "");
                         }
                         else
                         {
                             commandParameters.Clear();
                             // Clear must precede Add, since Add throws when desktopUid is already
                             // present from a previous group.
-                            commandParameters.Add("desktopUid", result2["Uid"]);
+                            commandParameters.Add("desktopUid", deliveryGroup["Uid"]);
                             log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
-                            List<Dictionary<String, String>> result3 =
+                            List<Dictionary<String, String>> entitlements =
                                 executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ENTITLEMENT, commandParameters, powerShell, xenAppConnectionParams);
 
                             // When the entitlement query returns no rows, the group is still added but
                             // has no BrowserName key, so consumers cannot rely on that key being
                             // present.
-                            if (result3.Count > 0)
+                            if (entitlements.Count > 0)
                             {
                                 // Only the first entitlement row is used; any others are ignored.
-                                Dictionary<string, string> result4 = result3[0];
-                                if (result4 == null)
+                                Dictionary<string, string> entitlement = entitlements[0];
+                                if (entitlement == null)
                                 {
                                     // A null first row drops the whole group from the result, because
                                     // continue skips the Add below.
                                     continue;
                                 }
 
-                                if (result4.ContainsKey("BrowserName"))
+                                if (entitlement.ContainsKey("BrowserName"))
                                 {
                                     // Add throws if the group row already holds a BrowserName key from
                                     // the farm query.
-                                    result2.Add("BrowserName", result4["BrowserName"]);
+                                    deliveryGroup.Add("BrowserName", entitlement["BrowserName"]);
                                 }
                                 else
                                 {
-                                    result2.Add("BrowserName", "");
+                                    deliveryGroup.Add("BrowserName", "");
                                 }
-                                log.Verbose("Browser Name : " + result2["BrowserName"]);
+                                log.Verbose("Browser Name : " + deliveryGroup["BrowserName"]);
                             }
                         }
                         // Both Private groups and queried groups reach this line; only AppsOnly groups
                         // and null-entitlement groups are left out.
-                        finalresult.Add(result2);
+                        desktopGroups.Add(deliveryGroup);
                     }
                 }
 
-                return finalresult;
+                return desktopGroups;
 
             }
         }

@@ -58,8 +58,8 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 // If the group lookup returns nothing the desktop is treated as shared; with several
                 // rows the last one wins.
                 string desktopKind = Const.SHARED_DESKTOP;
-                foreach (Dictionary<string, string> temp in desktopGroupDetailList)
-                    desktopKind = temp[Const.DESKTOP_KIND];
+                foreach (Dictionary<string, string> desktopGroupDetail in desktopGroupDetailList)
+                    desktopKind = desktopGroupDetail[Const.DESKTOP_KIND];
 
                 string command = Const.GET_XENDESKTOP_DESKTOP;
                 if (desktopKind.Equals(Const.STATIC_DELIVERY_GROUP, StringComparison.CurrentCultureIgnoreCase))
@@ -85,9 +85,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     }
                     else
                     {
-                        List<Dictionary<string, string>> newEntitlementReturned = new List<Dictionary<string, string>>();
-                        // The empty list created above is replaced at once by the group result.
-                        newEntitlementReturned = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams, commandParameters, powerShell, result);
+                        List<Dictionary<string, string>> newEntitlementReturned = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams, commandParameters, powerShell, result);
                         entitlementReturned.AddRange(newEntitlementReturned);
                     }
                 }
@@ -133,11 +131,11 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 builder.Append(userUID);
                 builder.Append(Const.DOLLAR_APPENDER);
             }
-            Dictionary<string, string> userUID_List = new Dictionary<string, string>();
+            Dictionary<string, string> includedUsers = new Dictionary<string, string>();
             // Joins users with the dollar delimiter and drops the trailing one, e.g. users a and b
             // give "a$b"; with no users the result is empty.
-            userUID_List.Add(Const.INCLUDED_USERS, builder.ToString().TrimEnd('$'));
-            result.Add(userUID_List);
+            includedUsers.Add(Const.INCLUDED_USERS, builder.ToString().TrimEnd('$'));
+            result.Add(includedUsers);
             return result;
         }
 

@@ -116,9 +116,9 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 List<Dictionary<string, string>> deliveryGroupList = executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUPS, commandParameters, powerShell, xenAppConnectionParams);
 
                 // Step 2: Retrieve the desktop list
-                List<Dictionary<string, string>> listApplication = retrieveCitrixDesktopList(deliveryGroupList, commandParameters, xenAppConnectionParams, powerShell);
+                List<Dictionary<string, string>> desktops = retrieveCitrixDesktopList(deliveryGroupList, commandParameters, xenAppConnectionParams, powerShell);
 
-                return listApplication;
+                return desktops;
             }
         }
     }

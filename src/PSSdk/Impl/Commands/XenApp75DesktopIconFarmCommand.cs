@@ -34,9 +34,9 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         private List<Dictionary<string, string>> executePowerShellCommand(string commandKey, Dictionary<string, string> commandParameters, PowerShell powerShell, XenAppConnectionParams xenAppConnectionParams)
         {
             // Loading the desired command information
-            Dictionary<string, string> pricipalRetrivalInfo = CommandLoader.GetCommandLoader().GetCommand(commandKey);
-            commandName = pricipalRetrivalInfo[Const.COMMAND_NAME_KEY];
-            parameters = pricipalRetrivalInfo;
+            Dictionary<string, string> commandInfo = CommandLoader.GetCommandLoader().GetCommand(commandKey);
+            commandName = commandInfo[Const.COMMAND_NAME_KEY];
+            parameters = commandInfo;
 
             // Executing the command
             powerShell.Commands.Clear();
@@ -57,25 +57,25 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Retrieving application information");
                 // Each returned row must carry an "IconUid" key, or the indexer below throws
                 // KeyNotFoundException.
-                List<Dictionary<string, string>> applicationInfoList = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
+                List<Dictionary<string, string>> deliveryGroups = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP_WITH_UID, commandParameters, powerShell, xenAppConnectionParams);
             
-                List<Dictionary<string, string>> fillteredApplicationInfo = new List<Dictionary<string, string>>();
-                foreach (Dictionary<string,string> singleApplicationInfo in applicationInfoList)
+                List<Dictionary<string, string>> icons = new List<Dictionary<string, string>>();
+                foreach (Dictionary<string,string> deliveryGroup in deliveryGroups)
                 {
-                    String uid = singleApplicationInfo["IconUid"];
+                    String iconUid = deliveryGroup["IconUid"];
                 
                     // The caller's dictionary is cleared and reused, so after this loop it holds only
                     // the last "Uid" and nothing the caller passed in.
                     commandParameters.Clear();
-                    commandParameters.Add("Uid", uid);
+                    commandParameters.Add("Uid", iconUid);
 
                     log.Verbose("Retrieving application icon information");
                     // One icon query per group on the same PowerShell object; an empty group list
                     // gives an empty result with no icon queries.
-                    fillteredApplicationInfo.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                    icons.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
                 }            
 
-                return fillteredApplicationInfo;
+                return icons;
             }
         }
     }

@@ -80,23 +80,23 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 log.Verbose("Retrieving application information");
                 // Uses the caller's parameters for the group query; the loop then clears and rewrites
                 // that same dictionary.
-                List<Dictionary<String, String>> finalResult = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
+                List<Dictionary<String, String>> deliveryGroups = executePowerShellCommand(Const.GET_XENDESKTOP_DELIVERYGROUP, commandParameters, powerShell, xenAppConnectionParams);
 
-                List<Dictionary<String, String>> resultList = new List<Dictionary<String, String>>();
+                List<Dictionary<String, String>> icons = new List<Dictionary<String, String>>();
          
-                foreach (Dictionary<String, String> finalResultObject in finalResult)
+                foreach (Dictionary<String, String> deliveryGroup in deliveryGroups)
                 {
                     // Every group row must have an IconUid entry or the indexer throws and no icons
                     // are returned at all.
-                    string delergroupIconUid = finalResultObject[Const.ICON_UID];
+                    string deliveryGroupIconUid = deliveryGroup[Const.ICON_UID];
                     commandParameters.Clear();
                     // The icon query is keyed by the icon's Uid, not the group's; groups sharing one
                     // icon yield duplicate icon rows.
-                    commandParameters.Add("Uid", delergroupIconUid);
+                    commandParameters.Add("Uid", deliveryGroupIconUid);
                     log.Verbose("Retrieving application icon information");
-                    resultList.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
+                    icons.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
                 }
-                return resultList;
+                return icons;
             }
         }
     }

@@ -32,9 +32,9 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         private List<Dictionary<string, string>> executePowerShellCommand(string commandKey, Dictionary<string, string> commandParameters, PowerShell powerShell, XenAppConnectionParams xenAppConnectionParams)
         {
             // Loading the desired command information
-            Dictionary<string, string> pricipalRetrivalInfo = CommandLoader.GetCommandLoader().GetCommand(commandKey);
-            commandName = pricipalRetrivalInfo[Const.COMMAND_NAME_KEY];
-            parameters = pricipalRetrivalInfo;
+            Dictionary<string, string> commandInfo = CommandLoader.GetCommandLoader().GetCommand(commandKey);
+            commandName = commandInfo[Const.COMMAND_NAME_KEY];
+            parameters = commandInfo;
 
             // Executing the command
             powerShell.Commands.Clear();
@@ -81,14 +81,14 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
 
             // The word is returned unparsed, so a non-numeric word passes through to the record
             // limit.
-            string[] hacked_array = appString.Split(' ');
+            string[] words = appString.Split(' ');
 
-            if (hacked_array.Length < 4)
+            if (words.Length < 4)
             {
                 throw new HznXenIntegrationBroker.ApplicationException.CmdletExecutionException();
             }             
 
-            string numOfAppsString = hacked_array[3];
+            string numOfAppsString = words[3];
 
             if(String.IsNullOrEmpty(numOfAppsString))
             {
@@ -123,9 +123,9 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 commandParameters.Add(Const.MAX_RECORD_COUNT, numOfApps);
 
                 log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
-                List<Dictionary<string, string>> retrievedApplikicationName = executePowerShellCommand(Const.GET_ALL_XENDESKTOP_APPS, commandParameters, powerShell, xenAppConnectionParams);
+                List<Dictionary<string, string>> applications = executePowerShellCommand(Const.GET_ALL_XENDESKTOP_APPS, commandParameters, powerShell, xenAppConnectionParams);
                         
-                return retrievedApplikicationName;
+                return applications;
             }
         }
 
