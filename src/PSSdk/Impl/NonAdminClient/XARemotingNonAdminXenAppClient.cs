@@ -14,8 +14,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.NonAdminClient
         }
 
         /// <summary>
-        /// Takes an explicit command loader instead of the singleton; the pool argument is not
-        /// stored.
+        /// Takes an explicit command loader instead of the singleton, and a pool to start with.
         /// </summary>
         public XARemotingNonAdminXenAppClient(XenAppConnectionParams xenAppConnectionParams, ICommandLoader commandLoader, RunspacePool runspacePool) 
             : base(xenAppConnectionParams, commandLoader, runspacePool)
