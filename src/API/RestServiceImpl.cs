@@ -178,8 +178,7 @@ namespace HznXenIntegrationBroker.API
                 .WithXenAppServerVersion(GetXenAppVersion(xenAppVersion))
                 .Build();
             String commandKey = CommmndPropertyKeyLoader.getCommand(Const.XEN_SERVER_INFO_POWERSHELL_CMDLET, xenAppConnectionParams.xenAppVersion);
-            // A fresh empty dictionary is passed, so the one built just above is never used.
-            List<Dictionary<string, string>> xenServerInfo = RunCommand(commandKey, new Dictionary<string, String>(), xenAppConnectionParams);
+            List<Dictionary<string, string>> xenServerInfo = RunCommand(commandKey, commandParameters, xenAppConnectionParams);
             log.Info("Successfully retrieved server information for Server Name: " + computerName +
                 ", XenApp Server Version: " + xenAppVersion);
             return jsSerializer.Serialize(xenServerInfo);
@@ -329,7 +328,7 @@ namespace HznXenIntegrationBroker.API
                 .WithXenAppServerVersion(GetXenAppVersion(xenAppVersion))
                 .Build();
             String commandKey = CommmndPropertyKeyLoader.getCommand(Const.XEN_FARM_INFO_POWERSHELL_CMDLET, xenAppConnectionParams.xenAppVersion);
-            List<Dictionary<string, string>> xenFarmInfo = RunCommand(commandKey, new Dictionary<string, String>(), xenAppConnectionParams);
+            List<Dictionary<string, string>> xenFarmInfo = RunCommand(commandKey, commandParameters, xenAppConnectionParams);
             return jsSerializer.Serialize(xenFarmInfo);
         }
 
@@ -517,8 +516,7 @@ namespace HznXenIntegrationBroker.API
             XenAppServerVersion xenAppServerVersion;
             if (xenAppVersion == null)
             {
-                xenAppServerVersion = XenAppServerVersion.Version65orLater;
-                return xenAppServerVersion;
+                return XenAppServerVersion.Version65orLater;
             }
             try
             {

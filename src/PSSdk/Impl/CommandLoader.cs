@@ -101,7 +101,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl
             // through the XA factory method, which may return a 7.5-specific command.
             if (xenAppServerVersion == XenAppServerVersion.Legacy)
             {
-                return xenAppCommandCreatorFactory.GetMSRRemotingAdminXenappCommand(commandData);
+                return xenAppCommandCreatorFactory.GetMSRemotingAdminXenappCommand(commandData);
             }
 
             return xenAppCommandCreatorFactory.GetXARemotingAdminXenappCommand(commandData);
@@ -161,11 +161,9 @@ namespace HznXenIntegrationBroker.PSSdk.Impl
         /// </summary>
         public class XenAppCommandCreatorFactoryHelper
         {
-            public virtual ICommand GetMSRRemotingAdminXenappCommand(Dictionary<string, string> commandInfo)
+            public virtual ICommand GetMSRemotingAdminXenappCommand(Dictionary<string, string> commandInfo)
             {
-                MSRemotingXenAppCommand commandInstance = new MSRemotingXenAppCommand(commandInfo);
-
-                return commandInstance;
+                return new MSRemotingXenAppCommand(commandInfo);
             }
 
             /// <summary>
@@ -177,15 +175,15 @@ namespace HznXenIntegrationBroker.PSSdk.Impl
             {
                 // Each lookup throws CommadNotFoundException if that key is missing from
                 // configuration, even when commandInfo is for an unrelated command.
-                Dictionary<string, string> allAppFarmCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.GET_ALL_XENDESKTOP_APPS);
-                Dictionary<string, string> deliveryGroupAppIconCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_APP_ICON);
-                Dictionary<string, string> deliveryGroupAppEntitlementCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_APP_ENTITLEMENT);
-                Dictionary<string, string> desktopIconCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON);
-                Dictionary<string, string> desktopIconFarmCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DESKTOP_ICON);
-                Dictionary<string, string> desktopEntitlementCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUP_ENTITLEMENT);
-                Dictionary<string, string> desktopEntitlementFarmCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DESKTOP_ENTITLEMENT);
-                Dictionary<string, string> deliveryGroupFarmCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUPS);
-                Dictionary<string, string> desktopFarmCommand = (Dictionary<string, string>)CommandLoader.GetCommandLoader().GetCommand(Const.GET_ALL_XENDESKTOP_DELIVERY_GROUPS);
+                Dictionary<string, string> allAppFarmCommand = CommandLoader.GetCommandLoader().GetCommand(Const.GET_ALL_XENDESKTOP_APPS);
+                Dictionary<string, string> deliveryGroupAppIconCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_APP_ICON);
+                Dictionary<string, string> deliveryGroupAppEntitlementCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_APP_ENTITLEMENT);
+                Dictionary<string, string> desktopIconCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON);
+                Dictionary<string, string> desktopIconFarmCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DESKTOP_ICON);
+                Dictionary<string, string> desktopEntitlementCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUP_ENTITLEMENT);
+                Dictionary<string, string> desktopEntitlementFarmCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DESKTOP_ENTITLEMENT);
+                Dictionary<string, string> deliveryGroupFarmCommand = CommandLoader.GetCommandLoader().GetCommand(Const.XENDESKTOP_DELIVERY_GROUPS);
+                Dictionary<string, string> desktopFarmCommand = CommandLoader.GetCommandLoader().GetCommand(Const.GET_ALL_XENDESKTOP_DELIVERY_GROUPS);
 
                 if (commandInfo.Equals(allAppFarmCommand))
                 {
@@ -233,8 +231,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl
                 }
 
                 // Any command not matched above runs through the generic XA remoting command.
-                XARemotingXenAppCommand commandInstance = new XARemotingXenAppCommand(commandInfo);
-                return commandInstance;
+                return new XARemotingXenAppCommand(commandInfo);
             }
         }
     }

@@ -87,7 +87,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
             WISDKLaunchContext wiSDKLaunchContext = (WISDKLaunchContext)launchContext.sdkLaunchContext;
 
             // Throws NullReferenceException rather than NoSTAServerException if the list is null.
-            List<String> staServers = ((WISDKLaunchContext)launchContext.sdkLaunchContext).staServerURLs;
+            List<String> staServers = wiSDKLaunchContext.staServerURLs;
             if (staServers.Count == 0)
             {
                 throw new NoSTAServerException();
@@ -254,10 +254,9 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
             foreach (PSObject invokeDynamicResult in powerShell.Invoke())
             {
                 Dictionary<string, string> row = new Dictionary<string, string>();
-                foreach (PSPropertyInfo propertyInfo in invokeDynamicResult.Properties)
+                foreach (PSPropertyInfo prop in invokeDynamicResult.Properties)
                 {
-                    PSPropertyInfo prop = propertyInfo;
-                    String name = prop.Name.ToString();
+                    String name = prop.Name;
                     String value = null;
                     if (prop.Value != null)
                     {

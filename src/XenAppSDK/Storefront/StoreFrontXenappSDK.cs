@@ -33,7 +33,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Storefront
             #endregion
 
             #region "Launching an application"
-            XenAppLaunchContext context = new XenAppLaunchContext(); ;
+            XenAppLaunchContext context;
 
             // The web.config setting chooses HTTP Basic or internal sign-in; both use the same URL
             // and credentials.

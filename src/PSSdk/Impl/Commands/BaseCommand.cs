@@ -38,7 +38,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 Dictionary<string, string> dictonaryOutput = new Dictionary<string, string>();
                 foreach (PSPropertyInfo psProperty in psObject.Properties)
                 {
-                    string key = psProperty.Name.ToString();
+                    string key = psProperty.Name;
                     string value = null;
                     // Null property values become empty strings, so callers can test with
                     // IsNullOrEmpty instead of handling null.

@@ -190,7 +190,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                                     associatedApplicationGroupUid = appParamter[Const.ASSOCIATED_APPLICATION_GROUP_UID];
                                 }
 
-                                List<Dictionary<String, String>> appGroupEntitlements = new List<Dictionary<string, string>>();
+                                List<Dictionary<String, String>> appGroupEntitlements;
 
                                 // With application groups the application's own delivery group is not
                                 // consulted directly; otherwise the delivery group decides who may use
@@ -234,7 +234,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
         {
             // Several application group UIDs arrive in one delimited string and each is queried in
             // turn.
-            String[] appGroupUIDs = associatedApplicationGroupUids.ToString().Split(Const.DOLLAR_DELIMITER);
+            String[] appGroupUIDs = associatedApplicationGroupUids.Split(Const.DOLLAR_DELIMITER);
             log.Verbose("Retrieving application and desktop group enetitlements for each application group");
             // Sets merge the principals of all groups so a user or group named in several
             // application groups appears once.
