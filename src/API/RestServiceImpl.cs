@@ -349,7 +349,7 @@ namespace HznXenIntegrationBroker.API
             {
                 // These parameter names are passed directly to the delivery-group cmdlet as
                 // arguments.
-                commandParameters.Add("MaxRecordCount", pageSize);
+                commandParameters.Add(Const.MAX_RECORD_COUNT, pageSize);
                 commandParameters.Add("skip", startIndex);
             }
             XenAppConnectionParams xenAppConnectionParams = XenAppConnectionParamBuilder.aXenAppConnectionParam()
@@ -378,7 +378,7 @@ namespace HznXenIntegrationBroker.API
             var commandParameters = new Dictionary<string, string>();
             if (startIndex != null && pageSize != null)
             {
-                commandParameters.Add("MaxRecordCount", pageSize);
+                commandParameters.Add(Const.MAX_RECORD_COUNT, pageSize);
                 commandParameters.Add("skip", startIndex);
             }
             // No username, password or domain is set here. The connection relies on whatever

@@ -51,7 +51,7 @@ namespace HznXenIntegrationBroker.ApplicationException
           //to distinguish between a success and failure call
           httpResp.StatusCode = System.Net.HttpStatusCode.BadRequest;
           // add a new header to identify a JSON response
-          httpResp.Headers[System.Net.HttpResponseHeader.ContentType] = "application/json";
+          httpResp.Headers[System.Net.HttpResponseHeader.ContentType] = Const.APPLICAION_JSON;
           // Every fault, whatever its exception type, gets status 400 and this header, so callers
           // cannot tell failures apart by status alone.
           httpResp.Headers.Add("jsonerror", "true");

@@ -214,7 +214,7 @@ namespace HznXenIntegrationBroker.XenAppSDK.Impl
 
             // If there is no dot, LastIndexOf gives -1 and the whole name is used. For example,
             // "Farm.Desk 1" gives "Desk 1".
-            String desktopDisplayName = appName.Substring(appName.LastIndexOf('.') + 1);
+            String desktopDisplayName = appName.Substring(appName.LastIndexOf(Const.DOT_SEPARATOR) + 1);
             log.Info("Static Desktop Name = " + desktopDisplayName);
 
             try

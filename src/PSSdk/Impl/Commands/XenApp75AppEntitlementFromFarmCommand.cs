@@ -123,13 +123,13 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
 
             // The trailing delimiter left by the last append is trimmed, so an empty list yields
             // an empty string, not a lone delimiter.
-            log.Info("IncludedUsers = " + includedUsersSB.ToString().TrimEnd('$'));
+            log.Info("IncludedUsers = " + includedUsersSB.ToString().TrimEnd(Const.DOLLAR_DELIMITER));
             List<Dictionary<String, String>> results = new List<Dictionary<string, string>>();
             Dictionary<String, String> includedUsers = new Dictionary<String, String>();
 
             // The result is always a single dictionary holding the whole delimited list, even when
             // no user qualified.
-            includedUsers.Add(Const.INCLUDED_USERS, includedUsersSB.ToString().TrimEnd('$'));
+            includedUsers.Add(Const.INCLUDED_USERS, includedUsersSB.ToString().TrimEnd(Const.DOLLAR_DELIMITER));
 
             results.Add(includedUsers);
             return results;
@@ -255,7 +255,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     List<Dictionary<string, string>> appAccessUsers = retrieveIncludedUsers(appGroupParamters[0]);
                     // Each entry still carries its user or group suffix, which
                     // PopulateUsersAndGroupSet relies on to sort it.
-                    usersGroups = appAccessUsers[0][Const.INCLUDED_USERS].Split('$');
+                    usersGroups = appAccessUsers[0][Const.INCLUDED_USERS].Split(Const.DOLLAR_DELIMITER);
                     PopulateUsersAndGroupSet(userEntitlements, groupEntitlements, usersGroups);
                 }
                 else
@@ -266,7 +266,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     List<Dictionary<String, String>> deliveryGroupUsers = GetEntitlementsFromDeliveryGroup(xenAppConnectionParams,
                         commandParameters, powerShell, appParamters);
                     usersGroups =
-                        deliveryGroupUsers[0][Const.INCLUDED_USERS].Split('$');
+                        deliveryGroupUsers[0][Const.INCLUDED_USERS].Split(Const.DOLLAR_DELIMITER);
                     PopulateUsersAndGroupSet(userEntitlements, groupEntitlements, usersGroups);
                 }
             }

@@ -91,12 +91,12 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                         foreach (var application in applications)
                         {
                             // The indexer throws if an application row has no IconUid key.
-                            String appIconUid = application["IconUid"];
+                            String appIconUid = application[Const.ICON_UID];
 
                             // The caller's parameter dictionary is cleared and refilled on each pass,
                             // so after Execute it holds only the last icon UID.
                             commandParameters.Clear();
-                            commandParameters.Add("Uid", appIconUid);
+                            commandParameters.Add(Const.UID, appIconUid);
 
                             log.Verbose("Retrieving application icon information");
 

@@ -92,7 +92,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     commandParameters.Clear();
                     // Every group row must carry a Uid value or the indexer throws; Clear must come
                     // first, since Add throws on a key that is already present.
-                    commandParameters.Add("desktopGroupUid", deliveryGroup[Const.UID]);
+                    commandParameters.Add(Const.DESKTOP_GROUP_UID, deliveryGroup[Const.UID]);
                     log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
                     List<Dictionary<String, String>> groupUsers =
                         executePowerShellCommand(Const.XENDESKTOP_USERS, commandParameters, powerShell, xenAppConnectionParams);

@@ -101,14 +101,14 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                         // call; only other kinds query entitlements.
                         if (desktopKind.Equals(Const.STATIC_DELIVERY_GROUP, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            deliveryGroup.Add("BrowserName", "");
+                            deliveryGroup.Add(Const.BROWSER_NAME, "");
                         }
                         else
                         {
                             commandParameters.Clear();
                             // Clear must precede Add, since Add throws when desktopUid is already
                             // present from a previous group.
-                            commandParameters.Add("desktopUid", deliveryGroup["Uid"]);
+                            commandParameters.Add("desktopUid", deliveryGroup[Const.UID]);
                             log.Verbose("Retrieving application and desktop group UID information to retrieve user information");
                             List<Dictionary<String, String>> entitlements =
                                 executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ENTITLEMENT, commandParameters, powerShell, xenAppConnectionParams);
@@ -127,17 +127,17 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                                     continue;
                                 }
 
-                                if (entitlement.ContainsKey("BrowserName"))
+                                if (entitlement.ContainsKey(Const.BROWSER_NAME))
                                 {
                                     // Add throws if the group row already holds a BrowserName key from
                                     // the farm query.
-                                    deliveryGroup.Add("BrowserName", entitlement["BrowserName"]);
+                                    deliveryGroup.Add(Const.BROWSER_NAME, entitlement[Const.BROWSER_NAME]);
                                 }
                                 else
                                 {
-                                    deliveryGroup.Add("BrowserName", "");
+                                    deliveryGroup.Add(Const.BROWSER_NAME, "");
                                 }
-                                log.Verbose("Browser Name : " + deliveryGroup["BrowserName"]);
+                                log.Verbose("Browser Name : " + deliveryGroup[Const.BROWSER_NAME]);
                             }
                         }
                         // Both Private groups and queried groups reach this line; only AppsOnly groups

@@ -134,7 +134,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
             Dictionary<string, string> includedUsers = new Dictionary<string, string>();
             // Joins users with the dollar delimiter and drops the trailing one, e.g. users a and b
             // give "a$b"; with no users the result is empty.
-            includedUsers.Add(Const.INCLUDED_USERS, builder.ToString().TrimEnd('$'));
+            includedUsers.Add(Const.INCLUDED_USERS, builder.ToString().TrimEnd(Const.DOLLAR_DELIMITER));
             result.Add(includedUsers);
             return result;
         }

@@ -62,12 +62,12 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                 List<Dictionary<string, string>> icons = new List<Dictionary<string, string>>();
                 foreach (Dictionary<string,string> deliveryGroup in deliveryGroups)
                 {
-                    String iconUid = deliveryGroup["IconUid"];
+                    String iconUid = deliveryGroup[Const.ICON_UID];
                 
                     // The caller's dictionary is cleared and reused, so after this loop it holds only
                     // the last "Uid" and nothing the caller passed in.
                     commandParameters.Clear();
-                    commandParameters.Add("Uid", iconUid);
+                    commandParameters.Add(Const.UID, iconUid);
 
                     log.Verbose("Retrieving application icon information");
                     // One icon query per group on the same PowerShell object; an empty group list

@@ -92,7 +92,7 @@ namespace HznXenIntegrationBroker.PSSdk.Impl.Commands
                     commandParameters.Clear();
                     // The icon query is keyed by the icon's Uid, not the group's; groups sharing one
                     // icon yield duplicate icon rows.
-                    commandParameters.Add("Uid", deliveryGroupIconUid);
+                    commandParameters.Add(Const.UID, deliveryGroupIconUid);
                     log.Verbose("Retrieving application icon information");
                     icons.AddRange(executePowerShellCommand(Const.XENDESKTOP_DELIVERY_GROUP_ICON, commandParameters, powerShell, xenAppConnectionParams));
                 }
